@@ -21,8 +21,8 @@ namespace UpdateVersion
             int UpdateRequired = 0;
             try
             {
-                WebClient obj = new WebClient();
-                Stream strm = obj.OpenRead(url + "/build.txt");
+                using WebClient obj = new WebClient();
+                using Stream strm = obj.OpenRead(url + "/build.txt");
                 StreamReader sr = new StreamReader(strm);
                 Version versionAvailable = new Version(sr.ReadLine());
                 string sChksmOnServer = sr.ReadLine();
