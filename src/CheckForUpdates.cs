@@ -34,7 +34,7 @@ namespace UpdateVersion
                     // get just the name of the application ~ "Viewport3d.exe" === path == "C:\\Viewport3d.exe"
                     string sApplicationName = path.Substring(path.LastIndexOf("\\") + 1); 
                     // "Viewport3d.exe.1.0.0.18"
-                    exeNameNew = Path.GetTempPath() + sApplicationName + "." + versionAvailable.ToString(); ;
+                    exeNameNew = Path.GetTempPath() + sApplicationName + "." + versionAvailable.ToString();
 
                     // only download new file if last download does not match the checksum available online
                     if (!CheckSum(exeNameNew).Equals(sChksmOnServer)) // check if a previous download has succeeded
