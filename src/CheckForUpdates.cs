@@ -21,8 +21,8 @@ namespace UpdateVersion
             int UpdateRequired = 0;
             try
             {
-                using WebClient obj = new WebClient();
-                using Stream strm = obj.OpenRead(url + "/build.txt");
+                using WebClient webClient = new WebClient();
+                using Stream strm = webClient.OpenRead(url + "/build.txt");
                 StreamReader sr = new StreamReader(strm);
                 Version versionAvailable = new Version(sr.ReadLine());
                 string sChksmOnServer = sr.ReadLine();
